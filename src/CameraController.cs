@@ -71,14 +71,14 @@ public class CameraController : MonoBehaviour
     {
         // When both the outtake and the intake are active, the camera falls back to the robot body
         // rather than picking one mechanism.
-        if (outtakeScript.currentState != Outtake.OutakeState.Inactive && absorptionScript.IsExtended())
+        if (outtakeScript.currentState != Outtake.outtakeState.Down && absorptionScript.IsExtended())
         {
             target = defaultTarget;
             isFollowingTarget = true;
             return;
         }
 
-        if (outtakeScript.currentState != Outtake.OutakeState.Inactive)
+        if (outtakeScript.currentState != Outtake.outtakeState.Down)
         {
             target = outtakeScript.mainArm;
             isFollowingTarget = true;
