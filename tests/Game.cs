@@ -8,6 +8,9 @@ using Xunit;
 /// <summary>Starts the example's scene and drives it with the example's typed commands.</summary>
 public abstract class Game
 {
+    /// <summary>A floor spot inside the human player's station zone.</summary>
+    protected static readonly Vector3 StationZone = new Vector3(-3.1f, 0.02f, -1.2f);
+
     protected readonly GameManager game = FieldScene.Build();
 
     protected Game()

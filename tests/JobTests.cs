@@ -7,8 +7,6 @@ using Xunit;
 /// <summary>One test a job of the program, on the example's scene, driven by its typed commands.</summary>
 public class JobTests : Game
 {
-    static readonly Vector3 StationZone = new Vector3(-3.1f, 0.02f, -1.2f);
-
     [Fact]
     public void StartSpawnsTheRobotAndRReplacesItAndResetsPiecesBarAndStation()
     {

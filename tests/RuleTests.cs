@@ -5,8 +5,6 @@ using Xunit;
 /// <summary>The rules and branches that the jobs rest on, grouped by the script that holds them.</summary>
 public class RuleTests : Game
 {
-    static readonly Vector3 StationZone = new Vector3(-3.1f, 0.02f, -1.2f);
-
     // BaraManager
 
     [Fact]
