@@ -92,6 +92,7 @@ public static class Program
             + FormattableString.Invariant($"intake {(intake.isExtended ? "out" : "in")} (slide {intake.abs.localPosition.x:F3}), ramp {intake.ramp.localRotation.eulerAngles.x:F0}, rollers {rollers}")
             + $", absorbing {system.isAbsorbingPoint1}, ejecting {system.isEjectingPoint1}\n"
             + $"arm {outtake.currentState}, claw {(outtake.isClawOpen ? "open" : "closed")}, point 1: {Held(system.attachmentPoint1)}, point 2: {Held(system.attachmentPoint2)}"
+            + $", bar touched: {(system.baraDetector.GetCurrentBara() == null ? "none" : system.baraDetector.GetCurrentBara().name)}"
             + $", lift {string.Join(" ", robot.GetComponent<LiftController>().sliders.Select(s => (0 - s.localPosition.z).ToString("F3", CultureInfo.InvariantCulture)))}\n"
             + shared;
     }
