@@ -64,8 +64,9 @@ public class AbsorptionSystem : MonoBehaviour
             AttemptAbsorbSample1();
         }
 
-        // (B) Continuous eject activa
-        if (isEjectingPoint1 && absorbedSample1 != null)
+        // (B) Continuous eject activa; EjectSample detaches the piece at once, so a piece no longer
+        // on point 1 is already being ejected and gets no second coroutine.
+        if (isEjectingPoint1 && absorbedSample1 != null && absorbedSample1.parent == attachmentPoint1)
         {
             StartCoroutine(EjectSample(absorbedSample1, ejectPoint1, () =>
             {

@@ -97,8 +97,11 @@ public class JobTests : Game
         Near(system.attachmentPoint1.position, held.position, 0.01f);
         Assert.True(held.GetComponent<Rigidbody>().isKinematic);
 
+        system.ejectPoint1.localRotation = Quaternion.Euler(0, 90, 0);
+        float travelTime = Vector3.Distance(held.position, system.ejectPoint1.position) / system.ejectSpeed;
         Run("press LeftBumper", "wait 10");
         Assert.Null(Held(system.attachmentPoint1));
+        Assert.InRange(held.rotation.eulerAngles.y, 1f, system.rotationSpeed * (travelTime + Time.deltaTime));
         Near(system.ejectPoint1.position, held.position, 0.001f);
         Assert.False(held.GetComponent<Rigidbody>().isKinematic);
     }

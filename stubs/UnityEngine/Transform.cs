@@ -36,7 +36,7 @@ namespace UnityEngine
 
         public Vector3 lossyScale => parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
 
-        internal Transform parent => parentTransform;
+        public Transform parent => parentTransform;
         internal Transform root => parentTransform == null ? this : parentTransform.root;
 
         public void SetParent(Transform parent) => SetParent(parent, true);
