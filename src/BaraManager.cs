@@ -36,14 +36,13 @@ public class BaraManager : MonoBehaviour
         }
 
 
-        Vector3 nearestFreePosition = FindPositionWithoutOverlap(desiredLocalPosition);
+        Vector3? nearestFreePosition = FindPositionWithoutOverlap(desiredLocalPosition);
 
 
-        // A zero vector means no free slot was found, so a valid slot at the local origin is also
-        // treated as a failure.
-        if (nearestFreePosition != Vector3.zero)
+        // No value means no free slot was found; a free slot at the local origin is still valid.
+        if (nearestFreePosition.HasValue)
         {
-            AddSpecimenAtPosition(specimen, nearestFreePosition, desiredRotation);
+            AddSpecimenAtPosition(specimen, nearestFreePosition.Value, desiredRotation);
             return true;
         }
 
@@ -71,7 +70,7 @@ public class BaraManager : MonoBehaviour
     /// Searches outward in specimenSize steps on both sides, up to maxSpecimens steps. With z 1 and
     /// size 0.5, it tries 1.5 and 0.5, then 2 and 0.
     /// </summary>
-    private Vector3 FindPositionWithoutOverlap(Vector3 desiredLocalPosition)
+    private Vector3? FindPositionWithoutOverlap(Vector3 desiredLocalPosition)
     {
         for (int step = 1; step <= maxSpecimens; step++)
         {
@@ -104,7 +103,7 @@ public class BaraManager : MonoBehaviour
             }
         }
 
-        return Vector3.zero;
+        return null;
     }
     
 

@@ -21,10 +21,15 @@ public class RuleTests : Game
         Assert.True(bar.PlaceSpecimen(second, 0, 0, 0.34f, Quaternion.identity));
         Assert.Equal(0.34f - bar.specimenSize, second.localPosition.z, 5);
 
+        Transform atCentre = Piece("Specimen", Vector3.zero), beside = Piece("Specimen", Vector3.zero);
+        Assert.True(bar.PlaceSpecimen(atCentre, 0, 0, bar.specimenSize, Quaternion.identity));
+        Assert.True(bar.PlaceSpecimen(beside, 0, 0, bar.specimenSize, Quaternion.identity));
+        Assert.Equal(0, beside.localPosition.z, 5);
+
         bar.maxSpecimens = 1;
         Assert.False(bar.PlaceSpecimen(third, 0, 0, 0.3f, Quaternion.identity));
         Assert.DoesNotContain(bar.transform.Cast<Transform>(), t => t == third);
-        Assert.Equal(2, bar.GetSpecimenCount());
+        Assert.Equal(4, bar.GetSpecimenCount());
     }
 
     // Observation
