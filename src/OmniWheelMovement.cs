@@ -138,14 +138,13 @@ public class OmniWheelMovement : MonoBehaviour
         {
             movementInput = terrainReference.TransformDirection(movementInput);
             // The field frame is remapped by swapping axes, which turns the direction 90 degrees
-            // about Y. Normalizing makes any non-zero input full speed, so stick magnitude is
-            // lost.
-            movementInput = new Vector3(movementInput.z, 0, -movementInput.x).normalized;
+            // about Y and keeps its length, so stick and d-pad magnitude set the speed.
+            movementInput = new Vector3(movementInput.z, 0, -movementInput.x);
         }
         else
         {
             movementInput = transform.TransformDirection(movementInput);
-            movementInput = new Vector3(movementInput.x, 0, movementInput.z).normalized;
+            movementInput = new Vector3(movementInput.x, 0, movementInput.z);
         }
     }
 

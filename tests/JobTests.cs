@@ -58,6 +58,10 @@ public class JobTests : Game
         Assert.Equal(0, euler.x, 3);
         Assert.Equal(0, euler.z, 3);
         Assert.All(Robot.GetComponentsInChildren<Collider>(), c => Assert.Equal("HighFriction", c.material.name));
+
+        OmniWheelMovement drive = Part<OmniWheelMovement>();
+        Run("axis verticalDpad -1 60");
+        Assert.InRange(Robot.GetComponent<Rigidbody>().linearVelocity.x, 1f, drive.dpadSpeedMultiplier * drive.maxSpeed + 0.1f);
     }
 
     [Fact]

@@ -185,9 +185,13 @@ public class RuleTests : Game
     [Fact]
     public void WithFieldCentricOffTheRobotDrivesAlongItsOwnForward()
     {
-        Part<OmniWheelMovement>().useFieldCentric = false;
+        OmniWheelMovement drive = Part<OmniWheelMovement>();
+        drive.useFieldCentric = false;
         Run("hold W 20", "wait 40");
         Assert.Equal(FieldScene.SpawnPosition.x, Robot.transform.position.x, 3);
         Assert.True(Robot.transform.position.z > FieldScene.SpawnPosition.z + 0.2f);
+
+        Run("axis verticalDpad -1 60");
+        Assert.InRange(Robot.GetComponent<Rigidbody>().linearVelocity.z, 1f, drive.dpadSpeedMultiplier * drive.maxSpeed + 0.1f);
     }
 }
