@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Turns the camera in place toward whichever robot mechanism is active, without moving it.

@@ -1,6 +1,4 @@
-using System.Security.Cryptography.X509Certificates;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Drives the second driver's scoring arm: preset buttons pick a target pose for main arm,

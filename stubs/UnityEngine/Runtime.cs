@@ -117,11 +117,3 @@ namespace UnityEngine
         }
     }
 }
-
-namespace UnityEngine.SceneManagement
-{
-    // Two scripts import this namespace and call nothing in it; this class only makes it exist.
-    public static class SceneManager
-    {
-    }
-}
