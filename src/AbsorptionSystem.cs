@@ -40,7 +40,7 @@ public class AbsorptionSystem : MonoBehaviour
     public Outtake outtake;
 
     [Header("Continuous Absorb/Eject Toggles")]
-    // I. Toggles pentru Point1
+    // Toggles pentru Point1
     public bool isAbsorbingPoint1 = false;
     public bool isEjectingPoint1 = false;
 
@@ -58,13 +58,13 @@ public class AbsorptionSystem : MonoBehaviour
 
     void Update()
     {
-        // (A) Safe abosrbtion la Point1
+        // Safe abosrbtion la Point1
         if (isAbsorbingPoint1 && absorbedSample1 == null)
         {
             AttemptAbsorbSample1();
         }
 
-        // (B) Continuous eject activa; EjectSample detaches the piece at once, so a piece no longer
+        // Continuous eject activa; EjectSample detaches the piece at once, so a piece no longer
         // on point 1 is already being ejected and gets no second coroutine.
         if (isEjectingPoint1 && absorbedSample1 != null && absorbedSample1.parent == attachmentPoint1)
         {
