@@ -30,7 +30,6 @@ public class OmniWheelMovement : MonoBehaviour
 
     private Rigidbody rb;
     private Vector3 movementInput;
-    private Vector3 currentVelocity = Vector3.zero;
     private float rotationInput;
     private float currentAngularVelocity;
 

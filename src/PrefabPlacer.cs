@@ -96,8 +96,7 @@ public class PrefabPlacer : MonoBehaviour
                     Vector3 position = new Vector3(randomX, placementArea.origin.y, randomZ);
                     Quaternion rotation = Quaternion.Euler(0, Random.Range(0f, 360f), 0);
 
-                    Vector3 prefabSize = preset.prefabSize;
-                    Bounds newBounds = new Bounds(position, prefabSize);
+                    Bounds newBounds = new Bounds(position, preset.prefabSize);
 
                     bool overlapping = false;
                     foreach (Bounds existingBounds in placedBounds)
